@@ -236,17 +236,18 @@ public class InfinityGauntlet : MonoBehaviour
         {
 
             {
+                float health = unit.data.health;
                 unit.dead = true;
                 unit.data.Dead = true;
                 unit.data.healthHandler.Die(true);
                 unit.data.health = -1;
-                if (this.unit.WeaponHandler.rightWeapon != null)
+                if (unit.WeaponHandler.rightWeapon != null)
                 {
-                    this.unit.WeaponHandler.rightWeapon.transform.SetParent(null);
+                    unit.WeaponHandler.rightWeapon.transform.SetParent(null);
                 }
-                if (this.unit.WeaponHandler.leftWeapon != null)
+                if (unit.WeaponHandler.leftWeapon != null)
                 {
-                    this.unit.WeaponHandler.leftWeapon.transform.SetParent(null);
+                    unit.WeaponHandler.leftWeapon.transform.SetParent(null);
                 }
 
                 UnitBlueprint unitBlueprint = Instantiate(unit.unitBlueprint);
@@ -293,7 +294,7 @@ public class InfinityGauntlet : MonoBehaviour
                     allRigs2[i].velocity = allRigs[i].velocity;
                 }
                 component.data.fallTime = 0.3f;
-                component.data.health = unit.data.health;
+                component.data.health = health;
 
                 component.gameObject.AddComponent<Heart>();
 
