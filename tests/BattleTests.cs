@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Landfall.TABS;
 using UnityEngine;
@@ -10,8 +9,6 @@ namespace Thanos.Tests
 {
     public class BattleTests
     {
-        static IEnumerable<Color> Colors(Component c) => c.GetComponentsInChildren<Renderer>().SelectMany(r => r.sharedMaterials).Select(m => m.color);
-
         static float[] Scales(Unit unit) => unit.data.allRigs.AllRigs.Select(r => r.transform.localScale.x).ToArray();
 
         [Fact]
@@ -42,7 +39,7 @@ namespace Thanos.Tests
             var prefab = ((GameObject)SLMALoader.SDic["effects"]["E_Stun_TimeNinja"]).GetComponent<StunEffect>();
             Assert.Equal(prefab.stunTime * 18, stun.stunTime);
             Assert.True(stun.stunnedUntil > Time.time + 20);
-            Assert.All(Colors(stun), c => Assert.Equal(new Color(0, 1, 0), c));
+            Assert.All(Colors(stun.gameObject), c => Assert.Equal(new Color(0, 1, 0), c));
             Assert.Equal(Team.Blue, stun.GetComponent<TeamHolder>().team);
             Assert.Null(gauntlet.GetComponent<Light>());
 
@@ -84,10 +81,10 @@ namespace Thanos.Tests
             var copy = Object.FindObjectsOfType<Unit>().Where(u => u.Team == Team.Blue).Skip(1).Single();
             Assert.Equal((enemy.data.mainRig.position, enemy.data.mainRig.rotation), (copy.data.mainRig.position, copy.data.mainRig.rotation));
             Assert.Equal(40, copy.data.health);
-            Assert.All(Colors(copy), c => Assert.Equal(new Color(1, 0.647059f, 0), c));
+            Assert.All(Colors(copy.gameObject), c => Assert.Equal(new Color(1, 0.647059f, 0), c));
             Assert.True(enemy && !enemy.dead);
             Assert.Equal(200, enemy.unitBlueprint.health);
-            Assert.All(Colors(enemy), c => Assert.Equal(new Color(1, 1, 1), c));
+            Assert.All(Colors(enemy.gameObject), c => Assert.Equal(new Color(1, 1, 1), c));
         }
 
         [Fact]

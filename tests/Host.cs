@@ -29,6 +29,9 @@ namespace Thanos.Tests
 
         public static GameObject Gauntlet => ((System.Collections.Generic.Dictionary<DatabaseID, GameObject>)Table("m_weapons")).Values.Single(w => w.name == "无限手套攻击");
 
+        public static System.Collections.Generic.IEnumerable<Color> Colors(GameObject g) =>
+            g.GetComponentsInChildren<Renderer>().SelectMany(r => r.sharedMaterials).Select(m => m.color);
+
         public static GameObject Sword => AssetBundle.LoadFromMemory(Encoding.UTF8.GetBytes("Sword: WeaponItem RangeWeapon")).LoadAllAssets<GameObject>()[0];
 
         public static Unit Spawn(Team team, float x, GameObject weapon = null, float health = 100f) =>

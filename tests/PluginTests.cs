@@ -15,8 +15,6 @@ namespace Thanos.Tests
     {
         static Dictionary<DatabaseID, GameObject> Kind(string field) => (Dictionary<DatabaseID, GameObject>)Table(field);
 
-        static IEnumerable<Color> Colors(GameObject g) => g.GetComponentsInChildren<Renderer>().SelectMany(r => r.sharedMaterials).Select(m => m.color);
-
         [Fact]
         public void HostStartsThePluginWhichStaysThroughSceneLoads()
         {
