@@ -25,7 +25,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
             frame++;
-            var live = World.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+            var live = Object.FindObjectsOfType<MonoBehaviour>();
             foreach (var behaviour in live)
                 if (!behaviour.destroyed && started.Add(behaviour))
                     Send(behaviour, "Start");
