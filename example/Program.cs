@@ -11,8 +11,8 @@ using Random = UnityEngine.Random;
 
 Random.InitState(args.Length > 0 ? int.Parse(args[0]) : 1);
 
-// BepInEx: a manager object, with the plug-in's (internal) loader added to it.
-new GameObject("BepInEx_Manager").AddComponent(Assembly.Load("Thanos").GetType("Thanos.Loader"));
+// BepInEx: a kept manager object, with the plug-in's classes added to it.
+BepInEx.Bootstrap.Chainloader.Load(Assembly.Load("Thanos"));
 Engine.LoadScene();
 Console.WriteLine($"plug-in object after a scene load: {Object.FindObjectsOfType<Thanos.Main>().Single().gameObject.name}");
 var weapons = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance)

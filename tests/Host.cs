@@ -15,12 +15,7 @@ namespace Thanos.Tests
     /// <summary>The host's part, shared by the tests: the plug-in is started once per run.</summary>
     static class Host
     {
-        static readonly Lazy<GameObject> manager = new Lazy<GameObject>(() =>
-        {
-            var g = new GameObject("BepInEx_Manager");
-            g.AddComponent(typeof(Main).Assembly.GetType("Thanos.Loader"));
-            return g;
-        });
+        static readonly Lazy<GameObject> manager = new Lazy<GameObject>(() => BepInEx.Bootstrap.Chainloader.Load(typeof(Main).Assembly));
 
         public static void Start() => _ = manager.Value;
 

@@ -11,8 +11,8 @@ using Thanos.Resources;
 
 namespace Thanos
 {
-    [BepInPlugin("SLMA.Thanos", "Thanos", "1.0.0")]
-    public class Main : BaseUnityPlugin
+    // Not a plug-in of its own: the Loader adds it, so it starts once.
+    public class Main : MonoBehaviour
     {
         public LandfallUnitDatabase db;
         public void Awake()

@@ -25,3 +25,21 @@ namespace BepInEx
         public string Version { get; }
     }
 }
+
+namespace BepInEx.Bootstrap
+{
+    /// <summary>The loader's side, called by the host (example/, tests).</summary>
+    public static class Chainloader
+    {
+        /// <summary>Adds every plug-in class (a BaseUnityPlugin with BepInPlugin) to one kept manager object.</summary>
+        public static GameObject Load(System.Reflection.Assembly assembly)
+        {
+            var manager = new GameObject("BepInEx_Manager");
+            UnityEngine.Object.DontDestroyOnLoad(manager);
+            foreach (var type in assembly.GetTypes())
+                if (type.IsSubclassOf(typeof(BaseUnityPlugin)) && type.IsDefined(typeof(BepInPlugin), false))
+                    manager.AddComponent(type);
+            return manager;
+        }
+    }
+}
