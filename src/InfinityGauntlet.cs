@@ -37,6 +37,9 @@ public class InfinityGauntlet : MonoBehaviour
     void Update()
     {
         if (C >= 10 && unit.data.targetData != null)
+        {
+            // The charge restarts with the cast, so the one-second wait starts no other.
+            C = 0;
             switch ((int)UnityEngine.Random.Range(1f, 6f))
             {
                 
@@ -60,6 +63,7 @@ public class InfinityGauntlet : MonoBehaviour
                     StartCoroutine(Space());
                     break;
             }
+        }
         
             
         else
@@ -123,6 +127,7 @@ public class InfinityGauntlet : MonoBehaviour
 
             propEffect.Ping();
 
+            Destroy(stun);
         }
 
         counts++;
@@ -139,6 +144,8 @@ public class InfinityGauntlet : MonoBehaviour
         Destroy(light);
 
         Unit[] array = Enumerable.ToArray(Enumerable.Where(Enumerable.Cast<Unit>(FindObjectsOfType<Unit>()), cd));
+        if (array.Length == 0)
+            yield break;
 
         Unit unit2 = array[0];
         // Keeps the candidate with the greatest distance, so the blink goes to the farthest enemy
@@ -157,6 +164,9 @@ public class InfinityGauntlet : MonoBehaviour
         Instantiate(slash, this.unit.data.mainRig.position, this.unit.data.mainRig.rotation).GetComponentInChildren<ParticleSystem>().Play();
 
         BlinkEffect.Blink(unit.data, unit2.data.mainRig, null);
+
+        counts++;
+        C = 0;
     }
 
     IEnumerator Soul()
@@ -369,7 +379,7 @@ public class InfinityGauntlet : MonoBehaviour
 
     bool cd(Unit units)
     {
-        return Vector3.Distance(unit.data.hip.transform.position, transform.position) <= 30f && unit.Team != units.Team && !units.data.Dead;
+        return Vector3.Distance(units.data.hip.transform.position, transform.position) <= 30f && unit.Team != units.Team && !units.data.Dead;
     }
     bool ce(Unit units)
     {

@@ -23,7 +23,7 @@ namespace Thanos.Tests
             Run(9.5f);
             Assert.Empty(gauntlet.GetComponentsInChildren<Light>());
             Run(1);
-            Assert.NotEmpty(gauntlet.GetComponentsInChildren<Light>());
+            Assert.Single(gauntlet.GetComponentsInChildren<Light>());
         }
 
         [Fact]
@@ -110,12 +110,13 @@ namespace Thanos.Tests
         }
 
         [Fact]
-        public void SpaceBlinksToTheFarthestLivingEnemyWithABlueSlash()
+        public void SpaceBlinksToTheFarthestLivingEnemyWithinThirtyWithABlueSlash()
         {
             var gauntlet = Battle();
             Spawn(Team.Red, 10);
             var farthest = Spawn(Team.Red, 25);
             Spawn(Team.Red, 40).data.healthHandler.Die(true);
+            Spawn(Team.Red, 35);
             Cast(gauntlet, "Space");
             Run(1.1f);
 
