@@ -36,7 +36,7 @@ var stones = new Dictionary<Color, string>
 };
 var gauntlet = caster.GetComponentInChildren<InfinityGauntlet>();
 var lights = new List<Light>();
-for (int frame = 0; frame < 160; frame++)
+for (int frame = 0; frame < 300; frame++)
 {
     Engine.Frame(0.25f);
     foreach (var light in lights.Where(l => !l))
