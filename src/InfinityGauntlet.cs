@@ -87,7 +87,7 @@ public class InfinityGauntlet : MonoBehaviour
 
         Destroy(light);
 
-        foreach (Unit units in Enumerable.ToArray(Enumerable.Where(Enumerable.Cast<Unit>(FindObjectsOfType<Unit>()), cc)))
+        foreach (Unit units in FindObjectsOfType<Unit>().Where(IsTimeTarget).ToArray())
         {
             GameObject stun = Instantiate((GameObject)SLMALoader.SDic["effects"]["E_Stun_TimeNinja"], SLMA.UPool.MyPool.Pooler.transform);
 
@@ -143,7 +143,7 @@ public class InfinityGauntlet : MonoBehaviour
 
         Destroy(light);
 
-        Unit[] array = Enumerable.ToArray(Enumerable.Where(Enumerable.Cast<Unit>(FindObjectsOfType<Unit>()), cd));
+        Unit[] array = FindObjectsOfType<Unit>().Where(IsSpaceTarget).ToArray();
         if (array.Length == 0)
             yield break;
 
@@ -180,7 +180,7 @@ public class InfinityGauntlet : MonoBehaviour
 
         Team team = unit.data.team;
 
-        Unit[] array = Enumerable.ToArray(Enumerable.Where(Enumerable.Cast<Unit>(FindObjectsOfType<Unit>()), other => Vector3.Distance(other.data.mainRig.transform.position, transform.position) <= 8f && other.Team != team));
+        Unit[] array = FindObjectsOfType<Unit>().Where(other => Vector3.Distance(other.data.mainRig.transform.position, transform.position) <= 8f && other.Team != team).ToArray();
         foreach (Unit units in array)
         {
             UnitBlueprint unitBlueprint = Instantiate(units.unitBlueprint, SLMA.UPool.MyPool.Pooler.transform);
@@ -214,7 +214,7 @@ public class InfinityGauntlet : MonoBehaviour
         Destroy(light);
 
         {
-            Unit[] array = Enumerable.ToArray(Enumerable.Where(Enumerable.Cast<Unit>(FindObjectsOfType<Unit>()), ce));
+            Unit[] array = FindObjectsOfType<Unit>().Where(IsRealityTarget).ToArray();
             foreach (Unit units in array)
             {
                 foreach (Rigidbody rigidbody in units.data.allRigs.AllRigs)
@@ -241,7 +241,7 @@ public class InfinityGauntlet : MonoBehaviour
 
         Destroy(light);
 
-        Unit[] array = Enumerable.ToArray(Enumerable.Where(Enumerable.Cast<Unit>(FindObjectsOfType<Unit>()), cf));
+        Unit[] array = FindObjectsOfType<Unit>().Where(IsHeartTarget).ToArray();
         foreach (Unit unit in array)
         {
 
@@ -331,7 +331,7 @@ public class InfinityGauntlet : MonoBehaviour
 
         {
             int l = 0;
-            foreach (Unit units in Enumerable.ToArray(Enumerable.Where(Enumerable.Cast<Unit>(FindObjectsOfType<Unit>()), cg)))
+            foreach (Unit units in FindObjectsOfType<Unit>().Where(IsSnapTarget).ToArray())
             {
                 // l flips between 0 and 1, so only the 1st, 3rd, 5th... enemy in the array dies.
                 // For example, 5 enemies lose 3.
@@ -372,24 +372,24 @@ public class InfinityGauntlet : MonoBehaviour
     /// Power filters: enemy team and not dead, within a radius of this object's transform. The
     /// radius is 8 here, 7 for Reality and 5 for Heart.
     /// </summary>
-    bool cc(Unit units)
+    bool IsTimeTarget(Unit units)
     {
         return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 8f && unit.Team != units.Team && !units.dead;
     }
 
-    bool cd(Unit units)
+    bool IsSpaceTarget(Unit units)
     {
         return Vector3.Distance(units.data.hip.transform.position, transform.position) <= 30f && unit.Team != units.Team && !units.data.Dead;
     }
-    bool ce(Unit units)
+    bool IsRealityTarget(Unit units)
     {
         return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 7f && unit.Team != units.Team && !units.dead;
     }
-    bool cf(Unit units)
+    bool IsHeartTarget(Unit units)
     {
         return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 5f && unit.Team != units.Team && !units.dead;
     }
-    bool cg(Unit units)
+    bool IsSnapTarget(Unit units)
     {
         // A radius this large reaches every enemy on the field.
         return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 1000000000f && unit.Team != units.Team && !units.dead;
