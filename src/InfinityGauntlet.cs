@@ -87,7 +87,7 @@ public class InfinityGauntlet : MonoBehaviour
 
         Destroy(light);
 
-        foreach (Unit units in FindObjectsOfType<Unit>().Where(IsTimeTarget).ToArray())
+        foreach (Unit enemy in FindObjectsOfType<Unit>().Where(IsTimeTarget).ToArray())
         {
             GameObject stun = Instantiate((GameObject)SLMALoader.SDic["effects"]["E_Stun_TimeNinja"], SLMA.UPool.MyPool.Pooler.transform);
 
@@ -102,30 +102,30 @@ public class InfinityGauntlet : MonoBehaviour
                 }
             }
 
-            UnitEffectBase propEffect = UnitEffectBase.AddEffectToTarget(units.transform.gameObject, stun.GetComponent<UnitEffectBase>());
+            UnitEffectBase stunEffect = UnitEffectBase.AddEffectToTarget(enemy.transform.gameObject, stun.GetComponent<UnitEffectBase>());
 
             // When AddEffectToTarget returns null, a copy of the effect is placed on the target's
             // root and started by hand.
-            if (propEffect == null)
+            if (stunEffect == null)
             {
 
-                GameObject gameObject = Instantiate(stun, units.transform.root);
+                GameObject effect = Instantiate(stun, enemy.transform.root);
 
-                gameObject.transform.position = units.transform.position;
+                effect.transform.position = enemy.transform.position;
 
-                gameObject.transform.rotation = Quaternion.LookRotation(units.data.mainRig.position);
+                effect.transform.rotation = Quaternion.LookRotation(enemy.data.mainRig.position);
 
-                propEffect = gameObject.GetComponent<UnitEffectBase>();
+                stunEffect = effect.GetComponent<UnitEffectBase>();
 
-                TeamHolder.AddTeamHolder(gameObject, transform.root.gameObject);
+                TeamHolder.AddTeamHolder(effect, transform.root.gameObject);
 
-                propEffect.DoEffect();
+                stunEffect.DoEffect();
 
             }
-            propEffect.transform.rotation = Quaternion.LookRotation(units.data.mainRig.position);
+            stunEffect.transform.rotation = Quaternion.LookRotation(enemy.data.mainRig.position);
 
 
-            propEffect.Ping();
+            stunEffect.Ping();
 
             Destroy(stun);
         }
@@ -147,14 +147,14 @@ public class InfinityGauntlet : MonoBehaviour
         if (array.Length == 0)
             yield break;
 
-        Unit unit2 = array[0];
+        Unit farthest = array[0];
         // Keeps the candidate with the greatest distance, so the blink goes to the farthest enemy
         // in the filtered set.
         for (int i = 0; i < array.Length; i++)
         {
-            if (Vector3.Distance(array[i].data.mainRig.transform.position, transform.position) > Vector3.Distance(unit2.data.mainRig.transform.position, transform.position))
+            if (Vector3.Distance(array[i].data.mainRig.transform.position, transform.position) > Vector3.Distance(farthest.data.mainRig.transform.position, transform.position))
             {
-                unit2 = array[i];
+                farthest = array[i];
             }
         }
 
@@ -163,7 +163,7 @@ public class InfinityGauntlet : MonoBehaviour
 
         Instantiate(slash, this.unit.data.mainRig.position, this.unit.data.mainRig.rotation).GetComponentInChildren<ParticleSystem>().Play();
 
-        BlinkEffect.Blink(unit.data, unit2.data.mainRig, null);
+        BlinkEffect.Blink(unit.data, farthest.data.mainRig, null);
 
         counts++;
         C = 0;
@@ -181,14 +181,14 @@ public class InfinityGauntlet : MonoBehaviour
         Team team = unit.data.team;
 
         Unit[] array = FindObjectsOfType<Unit>().Where(other => Vector3.Distance(other.data.mainRig.transform.position, transform.position) <= 8f && other.Team != team).ToArray();
-        foreach (Unit units in array)
+        foreach (Unit enemy in array)
         {
-            UnitBlueprint unitBlueprint = Instantiate(units.unitBlueprint, SLMA.UPool.MyPool.Pooler.transform);
+            UnitBlueprint unitBlueprint = Instantiate(enemy.unitBlueprint, SLMA.UPool.MyPool.Pooler.transform);
             // The copy has a fifth of the blueprint health. It spawns on this unit's team at the
             // enemy's pose.
             unitBlueprint.health *= 0.2f;
 
-            Renderer[] renderers = unitBlueprint.Spawn(units.data.mainRig.position, units.data.mainRig.rotation, team, 1f)[0].GetComponentsInChildren<Renderer>();
+            Renderer[] renderers = unitBlueprint.Spawn(enemy.data.mainRig.position, enemy.data.mainRig.rotation, team, 1f)[0].GetComponentsInChildren<Renderer>();
             Debug.Log("Gods");
 
             for (int i = 0; i < renderers.Length; i++)
@@ -215,9 +215,9 @@ public class InfinityGauntlet : MonoBehaviour
 
         {
             Unit[] array = FindObjectsOfType<Unit>().Where(IsRealityTarget).ToArray();
-            foreach (Unit units in array)
+            foreach (Unit enemy in array)
             {
-                foreach (Rigidbody rigidbody in units.data.allRigs.AllRigs)
+                foreach (Rigidbody rigidbody in enemy.data.allRigs.AllRigs)
                 {
                     // Each rig gets its own factor from 1.1 to 3.1, so limbs grow unevenly.
                     // Factors multiply across casts: 2.0 then 1.5 leaves a rig at 3 times its
@@ -242,25 +242,25 @@ public class InfinityGauntlet : MonoBehaviour
         Destroy(light);
 
         Unit[] array = FindObjectsOfType<Unit>().Where(IsHeartTarget).ToArray();
-        foreach (Unit unit in array)
+        foreach (Unit enemy in array)
         {
 
             {
-                float health = unit.data.health;
-                unit.dead = true;
-                unit.data.Dead = true;
-                unit.data.healthHandler.Die(true);
-                unit.data.health = -1;
-                if (unit.WeaponHandler.rightWeapon != null)
+                float health = enemy.data.health;
+                enemy.dead = true;
+                enemy.data.Dead = true;
+                enemy.data.healthHandler.Die(true);
+                enemy.data.health = -1;
+                if (enemy.WeaponHandler.rightWeapon != null)
                 {
-                    unit.WeaponHandler.rightWeapon.transform.SetParent(null);
+                    enemy.WeaponHandler.rightWeapon.transform.SetParent(null);
                 }
-                if (unit.WeaponHandler.leftWeapon != null)
+                if (enemy.WeaponHandler.leftWeapon != null)
                 {
-                    unit.WeaponHandler.leftWeapon.transform.SetParent(null);
+                    enemy.WeaponHandler.leftWeapon.transform.SetParent(null);
                 }
 
-                UnitBlueprint unitBlueprint = Instantiate(unit.unitBlueprint);
+                UnitBlueprint unitBlueprint = Instantiate(enemy.unitBlueprint);
                 unitBlueprint.Entity.Name = "`";
                 unitBlueprint.Mount = null;
                 SLMA.s.SetField(unitBlueprint, "Riders", new UnitBlueprint[0]);
@@ -270,45 +270,42 @@ public class InfinityGauntlet : MonoBehaviour
                 };
                 unitBlueprint.TargetingComponent = default(EnemyLeastWeightTargeting);
                 // The copy's blueprint health is three quarters of the original's.
-                unitBlueprint.health = unit.unitBlueprint.health * 0.75f;
-                unitBlueprint.holdinigWithTwoHands = unit.unitBlueprint.holdinigWithTwoHands;
-                bool flag = unit.WeaponHandler != null && unit.WeaponHandler.rightWeapon != null;
-                if (flag)
+                unitBlueprint.health = enemy.unitBlueprint.health * 0.75f;
+                unitBlueprint.holdinigWithTwoHands = enemy.unitBlueprint.holdinigWithTwoHands;
+                if (enemy.WeaponHandler != null && enemy.WeaponHandler.rightWeapon != null)
                 {
-                    unitBlueprint.RightWeapon = unit.unitBlueprint.RightWeapon;
+                    unitBlueprint.RightWeapon = enemy.unitBlueprint.RightWeapon;
                 }
-                bool flag2 = unit.WeaponHandler != null && unit.WeaponHandler.leftWeapon != null;
-                if (flag2)
+                if (enemy.WeaponHandler != null && enemy.WeaponHandler.leftWeapon != null)
                 {
-                    unitBlueprint.LeftWeapon = unit.unitBlueprint.LeftWeapon;
+                    unitBlueprint.LeftWeapon = enemy.unitBlueprint.LeftWeapon;
                 }
                 // The copy spawns 1000 units above the original so it collides with nothing; its
                 // rigs are then moved onto the original's rigs, pairing the two AllRigs arrays by
                 // index. Clearing Mount and Riders keeps the copy from bringing rigs the original
                 // lacks.
-                GameObject gameObject = unitBlueprint.Spawn(unit.data.mainRig.position + Vector3.up * 1000f, unit.data.mainRig.rotation, unit.Team == Team.Blue ? Team.Red : Team.Blue, 1f)[0];
-                Unit component = gameObject.GetComponent<Unit>();
-                Rigidbody[] allRigs = unit.data.allRigs.AllRigs;
-                Rigidbody[] allRigs2 = component.data.allRigs.AllRigs;
+                GameObject spawned = unitBlueprint.Spawn(enemy.data.mainRig.position + Vector3.up * 1000f, enemy.data.mainRig.rotation, enemy.Team == Team.Blue ? Team.Red : Team.Blue, 1f)[0];
+                Unit copy = spawned.GetComponent<Unit>();
+                Rigidbody[] enemyRigs = enemy.data.allRigs.AllRigs;
+                Rigidbody[] copyRigs = copy.data.allRigs.AllRigs;
 
-                Rigidbody[] componentsInChildren = this.unit.GetComponentsInChildren<Rigidbody>();
-                gameObject.transform.localScale = unit.transform.localScale;
+                spawned.transform.localScale = enemy.transform.localScale;
                 // The loop runs over the copy's rigs, so the original must have at least as many;
                 // position, rotation, scale and velocity all carry over, so the body continues
                 // mid-motion.
-                for (int i = 0; i < allRigs2.Length; i++)
+                for (int i = 0; i < copyRigs.Length; i++)
                 {
-                    allRigs2[i].transform.localScale = allRigs[i].transform.localScale;
-                    allRigs2[i].transform.position = allRigs[i].transform.position;
-                    allRigs2[i].transform.rotation = allRigs[i].transform.rotation;
-                    allRigs2[i].velocity = allRigs[i].velocity;
+                    copyRigs[i].transform.localScale = enemyRigs[i].transform.localScale;
+                    copyRigs[i].transform.position = enemyRigs[i].transform.position;
+                    copyRigs[i].transform.rotation = enemyRigs[i].transform.rotation;
+                    copyRigs[i].velocity = enemyRigs[i].velocity;
                 }
-                component.data.fallTime = 0.3f;
-                component.data.health = health;
+                copy.data.fallTime = 0.3f;
+                copy.data.health = health;
 
-                component.gameObject.AddComponent<Heart>();
+                copy.gameObject.AddComponent<Heart>();
 
-                Destroy(unit.gameObject);
+                Destroy(enemy.gameObject);
             }
 
 
@@ -330,34 +327,34 @@ public class InfinityGauntlet : MonoBehaviour
         Destroy(light);
 
         {
-            int l = 0;
-            foreach (Unit units in FindObjectsOfType<Unit>().Where(IsSnapTarget).ToArray())
+            int parity = 0;
+            foreach (Unit enemy in FindObjectsOfType<Unit>().Where(IsSnapTarget).ToArray())
             {
-                // l flips between 0 and 1, so only the 1st, 3rd, 5th... enemy in the array dies.
+                // parity flips between 0 and 1, so only the 1st, 3rd, 5th... enemy in the array dies.
                 // For example, 5 enemies lose 3.
-                if(l== 0)
+                if(parity== 0)
                 {
-                    units.dead = true;
-                    units.data.Dead = true;
-                    units.data.healthHandler.Die(true);
-                    units.data.health = -1;
+                    enemy.dead = true;
+                    enemy.data.Dead = true;
+                    enemy.data.healthHandler.Die(true);
+                    enemy.data.health = -1;
 
-                    GameObject gameObject = Instantiate(((GameObject)SLMALoader.SDic["moves"]["Move_Shogun_Slash"]).GetComponentInChildren<ParticleSystem>().gameObject, SLMA.UPool.MyPool.Pooler.transform);
+                    GameObject slash = Instantiate(((GameObject)SLMALoader.SDic["moves"]["Move_Shogun_Slash"]).GetComponentInChildren<ParticleSystem>().gameObject, SLMA.UPool.MyPool.Pooler.transform);
 
-                    gameObject.GetComponentInChildren<ParticleSystem>().startColor = new Color(0, 0, 0);
-                    gameObject.GetComponentInChildren<ParticleSystem>().startSpeed *= 0.2f;
+                    slash.GetComponentInChildren<ParticleSystem>().startColor = new Color(0, 0, 0);
+                    slash.GetComponentInChildren<ParticleSystem>().startSpeed *= 0.2f;
 
 
 
-                    GameObject gameObject1 = Instantiate(gameObject, units.data.mainRig.position, units.data.mainRig.rotation);
-                    gameObject1.GetComponentInChildren<ParticleSystem>().Play();
-                    Destroy(units.gameObject);
+                    GameObject slashCopy = Instantiate(slash, enemy.data.mainRig.position, enemy.data.mainRig.rotation);
+                    slashCopy.GetComponentInChildren<ParticleSystem>().Play();
+                    Destroy(enemy.gameObject);
 
-                    l++;
+                    parity++;
                 }
                 else
                 {
-                    l = 0;
+                    parity = 0;
 
                 }
 
@@ -372,26 +369,26 @@ public class InfinityGauntlet : MonoBehaviour
     /// Power filters: enemy team and not dead, within a radius of this object's transform. The
     /// radius is 8 here, 7 for Reality and 5 for Heart.
     /// </summary>
-    bool IsTimeTarget(Unit units)
+    bool IsTimeTarget(Unit other)
     {
-        return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 8f && unit.Team != units.Team && !units.dead;
+        return Vector3.Distance(other.data.mainRig.transform.position, transform.position) <= 8f && unit.Team != other.Team && !other.dead;
     }
 
-    bool IsSpaceTarget(Unit units)
+    bool IsSpaceTarget(Unit other)
     {
-        return Vector3.Distance(units.data.hip.transform.position, transform.position) <= 30f && unit.Team != units.Team && !units.data.Dead;
+        return Vector3.Distance(other.data.hip.transform.position, transform.position) <= 30f && unit.Team != other.Team && !other.data.Dead;
     }
-    bool IsRealityTarget(Unit units)
+    bool IsRealityTarget(Unit other)
     {
-        return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 7f && unit.Team != units.Team && !units.dead;
+        return Vector3.Distance(other.data.mainRig.transform.position, transform.position) <= 7f && unit.Team != other.Team && !other.dead;
     }
-    bool IsHeartTarget(Unit units)
+    bool IsHeartTarget(Unit other)
     {
-        return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 5f && unit.Team != units.Team && !units.dead;
+        return Vector3.Distance(other.data.mainRig.transform.position, transform.position) <= 5f && unit.Team != other.Team && !other.dead;
     }
-    bool IsSnapTarget(Unit units)
+    bool IsSnapTarget(Unit other)
     {
         // A radius this large reaches every enemy on the field.
-        return Vector3.Distance(units.data.mainRig.transform.position, transform.position) <= 1000000000f && unit.Team != units.Team && !units.dead;
+        return Vector3.Distance(other.data.mainRig.transform.position, transform.position) <= 1000000000f && unit.Team != other.Team && !other.dead;
     }
 }
