@@ -21,25 +21,25 @@ public class InfinityGauntlet : MonoBehaviour
 {
     Unit unit;
 
-    float C;
+    float charge;
 
-    int counts = 0;
+    int casts = 0;
 
-    bool snaps;
+    bool snapped;
 
     void Start()
     {
         // The component sits somewhere under the unit, so the Unit is taken from the root object.
         unit = gameObject.transform.root.gameObject.GetComponent<Unit>();
-        snaps = false;
+        snapped = false;
     }
 
     void Update()
     {
-        if (C >= 10 && unit.data.targetData != null)
+        if (charge >= 10 && unit.data.targetData != null)
         {
             // The charge restarts with the cast, so the one-second wait starts no other.
-            C = 0;
+            charge = 0;
             switch ((int)UnityEngine.Random.Range(1f, 6f))
             {
                 
@@ -67,14 +67,14 @@ public class InfinityGauntlet : MonoBehaviour
         
             
         else
-        if (counts >= 6 && !snaps)
+        if (casts >= 6 && !snapped)
         {
             StartCoroutine(Snap());
-            snaps = true;
-            C = 0;
+            snapped = true;
+            charge = 0;
         }
         else
-            C += UnityEngine.Time.deltaTime;
+            charge += UnityEngine.Time.deltaTime;
     }
     IEnumerator Time()
     {
@@ -130,8 +130,8 @@ public class InfinityGauntlet : MonoBehaviour
             Destroy(stun);
         }
 
-        counts++;
-        C = 0;
+        casts++;
+        charge = 0;
     }
 
     IEnumerator Space()
@@ -165,8 +165,8 @@ public class InfinityGauntlet : MonoBehaviour
 
         BlinkEffect.Blink(unit.data, farthest.data.mainRig, null);
 
-        counts++;
-        C = 0;
+        casts++;
+        charge = 0;
     }
 
     IEnumerator Soul()
@@ -200,8 +200,8 @@ public class InfinityGauntlet : MonoBehaviour
             }
         }
 
-        counts++;
-        C = 0;
+        casts++;
+        charge = 0;
     }
 
     IEnumerator Reality()
@@ -228,8 +228,8 @@ public class InfinityGauntlet : MonoBehaviour
             }
         }
 
-        counts++;
-        C = 0;
+        casts++;
+        charge = 0;
     }
 
     IEnumerator Heart()
@@ -312,8 +312,8 @@ public class InfinityGauntlet : MonoBehaviour
 
         }
 
-        counts++;
-        C = 0;
+        casts++;
+        charge = 0;
     }
 
     IEnumerator Snap()
@@ -361,8 +361,8 @@ public class InfinityGauntlet : MonoBehaviour
             }
         }
 
-        counts++;
-        C = 0;
+        casts++;
+        charge = 0;
     }
 
     /// <summary>
