@@ -18,10 +18,10 @@ using UnityEngineInternal;
 public class Heart : MonoBehaviour
 {
     Unit unit;
-    bool can;
+    bool swapped;
     void Start()
     {
-        can = false;
+        swapped = false;
         unit = transform.root.gameObject.GetComponent<Unit>();
         this.unit.data.healthHandler.AssignDamageAction(new Action(this.OnDamage));
         
@@ -34,7 +34,7 @@ public class Heart : MonoBehaviour
     {
 
         // Set true at the end, so only the first damage triggers the swap.
-        if (!can)
+        if (!swapped)
         {
             // Read before Die, so the copy gets the health left at that moment.
             float curhealth = unit.data.health;
@@ -68,25 +68,24 @@ public class Heart : MonoBehaviour
                 new_unit.LeftWeapon = this.unit.unitBlueprint.LeftWeapon;
             // Red becomes Blue and any other team becomes Red. Spawned high up, then each rig is
             // moved onto the old pose below.
-            var new_unity = new_unit.Spawn(this.unit.data.mainRig.position + Vector3.up * 1000f, this.unit.data.mainRig.rotation, (this.unit.Team == Team.Red) ? Team.Blue : Team.Red)[0];
-            var spawned = new_unity.GetComponent<Unit>();
-            var ress = this.unit.data.allRigs.AllRigs;
-            var ress2 = spawned.data.allRigs.AllRigs;
-            var pframe1 = unit.gameObject.GetComponentsInChildren<Rigidbody>();
-            new_unity.transform.localScale = unit.transform.localScale;
+            var spawnedObject = new_unit.Spawn(this.unit.data.mainRig.position + Vector3.up * 1000f, this.unit.data.mainRig.rotation, (this.unit.Team == Team.Red) ? Team.Blue : Team.Red)[0];
+            var spawned = spawnedObject.GetComponent<Unit>();
+            var oldRigs = this.unit.data.allRigs.AllRigs;
+            var newRigs = spawned.data.allRigs.AllRigs;
+            spawnedObject.transform.localScale = unit.transform.localScale;
             // Pairs rigs by index, so both units need the same rig order, and the old unit at
             // least as many rigs.
-            for (int i = 0; i < ress2.Length; i++)
+            for (int i = 0; i < newRigs.Length; i++)
             {
-                ress2[i].transform.localScale = ress[i].transform.localScale;
-                ress2[i].transform.position = ress[i].transform.position;
-                ress2[i].transform.rotation = ress[i].transform.rotation;
-                ress2[i].velocity = ress[i].velocity;
+                newRigs[i].transform.localScale = oldRigs[i].transform.localScale;
+                newRigs[i].transform.position = oldRigs[i].transform.position;
+                newRigs[i].transform.rotation = oldRigs[i].transform.rotation;
+                newRigs[i].velocity = oldRigs[i].velocity;
             }
             spawned.data.fallTime = 0.3f;
             spawned.data.health = curhealth;
             Destroy(unit.gameObject);
-            can = true;
+            swapped = true;
         }
 
         yield break;
