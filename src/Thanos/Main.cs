@@ -43,12 +43,12 @@ namespace Thanos
         {
             // The game's private ID-to-asset table; new entries are added here and the same
             // dictionary is written back after the loop.
-            System.Collections.Generic.Dictionary<DatabaseID, UnityEngine.Object> dic_assets = (System.Collections.Generic.Dictionary<DatabaseID, UnityEngine.Object>)typeof(DM.AssetLoader).GetField("m_nonStreamableAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DM.ContentDatabase.Instance().AssetLoader);
+            Dictionary<DatabaseID, UnityEngine.Object> dic_assets = (Dictionary<DatabaseID, UnityEngine.Object>)typeof(DM.AssetLoader).GetField("m_nonStreamableAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DM.ContentDatabase.Instance().AssetLoader);
             DM.ContentDatabase landfallContentDatabase = DM.ContentDatabase.Instance();
             //地图列表
-            System.Collections.Generic.List<MapAsset> m_mapsList = ((MapAsset[])typeof(DM.LandfallContentDatabase).GetField("m_orderedMapAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase.LandfallContentDatabase)).ToList();
+            List<MapAsset> m_mapsList = ((MapAsset[])typeof(DM.LandfallContentDatabase).GetField("m_orderedMapAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase.LandfallContentDatabase)).ToList();
             //地图字典
-            System.Collections.Generic.Dictionary<DatabaseID, int> m_maps = (System.Collections.Generic.Dictionary<DatabaseID, int>)typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase.LandfallContentDatabase);
+            Dictionary<DatabaseID, int> m_maps = (Dictionary<DatabaseID, int>)typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase.LandfallContentDatabase);
             //地图添加
             foreach (var i in ThanosBundle.LoadAllAssets<MapAsset>())
             {
@@ -62,7 +62,7 @@ namespace Thanos
             typeof(DM.LandfallContentDatabase).GetField("m_orderedMapAssets", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase.LandfallContentDatabase, m_mapsList.ToArray());
             // The dictionary was filled in place, so this stores the same instance again; the
             // array above had to be replaced because arrays cannot grow.
-            typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase.LandfallContentDatabase, (System.Collections.Generic.Dictionary<DatabaseID, int>)m_maps);
+            typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase.LandfallContentDatabase, m_maps);
             DM.LandfallContentDatabase con = landfallContentDatabase.LandfallContentDatabase;
             // One counter is shared by all content kinds, so IDs run (-8, 0), (-8, 1) and so on
             // across units, weapons, projectiles, abilities and props. Each branch increments it
@@ -77,13 +77,13 @@ namespace Thanos
                     // Unit and WeaponItem is registered as a unit only.
                     if (i.GetComponent<Unit>())
                     {
-                        System.Collections.Generic.Dictionary<DatabaseID, GameObject> dic_unit = (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_unit = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
                         // The GUID must be set before the Add calls, which key on it.
                         i.GetComponent<Unit>().Entity.GUID = new DatabaseID(-8, o);
                         dic_assets.Add(i.GetComponent<Unit>().Entity.GUID, i);
                         o++;
                         dic_unit.Add(i.GetComponent<Unit>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)dic_unit);
+                        typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_unit);
                     }
                     else if (i.GetComponent<WeaponItem>())
                     {
@@ -94,7 +94,7 @@ namespace Thanos
                         // InfinityGauntlet changes.
                         if (i.name == "无限手套攻击")
                         {
-                            i.GetComponent<RangeWeapon>().ObjectToSpawn = SLMA.UPool.MyPool.AddObject("ThanosBeam", (GameObject)((Dictionary<string, Dictionary<string, object>>)SLMALoader.SDic)["projectiles"]["P_FocusBeam"], true, HideFlags.DontSave, null, 16511);
+                            i.GetComponent<RangeWeapon>().ObjectToSpawn = SLMA.UPool.MyPool.AddObject("ThanosBeam", (GameObject)SLMALoader.SDic["projectiles"]["P_FocusBeam"], true, HideFlags.DontSave, null, 16511);
                             // Equal red and blue with no green gives purple.
                             i.GetComponent<RangeWeapon>().ObjectToSpawn.GetComponentInChildren<LineRenderer>().SetColors(new Color(1.2f, 0, 1.2f), new Color(1.2f, 0, 1.2f));
                             // Scales the explosion damage on the beam's hit effect, so a damage of
@@ -102,46 +102,46 @@ namespace Thanos
                             i.GetComponent<RangeWeapon>().ObjectToSpawn.GetComponentInChildren<TeslaCannon>().hitEffect.GetComponentInChildren<Explosion>().damage *= 200;
                             i.AddComponent<InfinityGauntlet>();
                         }
-                        System.Collections.Generic.Dictionary<DatabaseID, GameObject> dic_weapon = (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_weapon = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
                         dic_weapon.Add(i.GetComponent<WeaponItem>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)dic_weapon);
+                        typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_weapon);
                     }
                     else if (i.GetComponent<ProjectileEntity>())
                     {
                         i.GetComponent<ProjectileEntity>().Entity.GUID = new DatabaseID(-8, o);
                         o++;
                         dic_assets.Add(i.GetComponent<ProjectileEntity>().Entity.GUID, i);
-                        System.Collections.Generic.Dictionary<DatabaseID, GameObject> dic_proj = (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_proj = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
                         dic_proj.Add(i.GetComponent<ProjectileEntity>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)dic_proj);
+                        typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_proj);
                     }
                     else if (i.GetComponent<SpecialAbility>())
                     {
                         i.GetComponent<SpecialAbility>().Entity.GUID = new DatabaseID(-8, o);
                         o++;
                         dic_assets.Add(i.GetComponent<SpecialAbility>().Entity.GUID, i);
-                        var dic_Move = (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        var dic_Move = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
                         dic_Move.Add(i.GetComponent<SpecialAbility>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)dic_Move);
+                        typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_Move);
                     }
                     else if (i.GetComponent<PropItem>())
                     {
                         i.GetComponent<PropItem>().Entity.GUID = new DatabaseID(-8, o);
                         o++;
                         dic_assets.Add(i.GetComponent<PropItem>().Entity.GUID, i);
-                        System.Collections.Generic.Dictionary<DatabaseID, GameObject> dic_Prop = (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_Prop = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
                         dic_Prop.Add(i.GetComponent<PropItem>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, (System.Collections.Generic.Dictionary<DatabaseID, GameObject>)dic_Prop);
+                        typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_Prop);
                     }
                 }
             }
-            typeof(DM.AssetLoader).GetField("m_nonStreamableAssets", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DM.ContentDatabase.Instance().AssetLoader, (System.Collections.Generic.Dictionary<DatabaseID, UnityEngine.Object>)dic_assets);
+            typeof(DM.AssetLoader).GetField("m_nonStreamableAssets", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(DM.ContentDatabase.Instance().AssetLoader, dic_assets);
 
 
             // One tag instance is shared by both moves below.
             CharacterItem.Tag replaceTag = new CharacterItem.Tag() { value = "Thanos" };
 
-            var PowerPunch = SLMA.UPool.MyPool.AddObject("PowerPunch", (GameObject)((Dictionary<string, Dictionary<string, object>>)SLMALoader.SDic)["moves"]["Superboxer_DodgPunch"], true, HideFlags.DontSave, null, 123);
+            var PowerPunch = SLMA.UPool.MyPool.AddObject("PowerPunch", (GameObject)SLMALoader.SDic["moves"]["Superboxer_DodgPunch"], true, HideFlags.DontSave, null, 123);
             // Clear before Add so the punch carries only the Thanos tag.
             PowerPunch.GetComponentInChildren<SpecialAbility>().tags.Clear();
             PowerPunch.GetComponentInChildren<SpecialAbility>().tags.Add(replaceTag);
@@ -153,7 +153,7 @@ namespace Thanos
                     j.color = new Color(2, 0, 2);
             }
 
-            var MeteoritesStrike = SLMA.UPool.MyPool.AddObject("MeteoritesStrike", (GameObject)((Dictionary<string, Dictionary<string, object>>)SLMALoader.SDic)["moves"]["Move_Cannon_Barrage"], true, HideFlags.DontSave, null, 1234);
+            var MeteoritesStrike = SLMA.UPool.MyPool.AddObject("MeteoritesStrike", (GameObject)SLMALoader.SDic["moves"]["Move_Cannon_Barrage"], true, HideFlags.DontSave, null, 1234);
             MeteoritesStrike.GetComponentInChildren<SpecialAbility>().tags.Clear();
             MeteoritesStrike.GetComponentInChildren<SpecialAbility>().tags.Add(replaceTag);
             // Only the first SpawnObject found is scaled; 10 spawns become 120.
