@@ -44,30 +44,30 @@ namespace Thanos
             // The game's private ID-to-asset table; new entries are added here and the same
             // dictionary is written back after the loop.
             Dictionary<DatabaseID, UnityEngine.Object> dic_assets = (Dictionary<DatabaseID, UnityEngine.Object>)typeof(DM.AssetLoader).GetField("m_nonStreamableAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(DM.ContentDatabase.Instance().AssetLoader);
-            DM.ContentDatabase landfallContentDatabase = DM.ContentDatabase.Instance();
+            DM.ContentDatabase contentDatabase = DM.ContentDatabase.Instance();
             //地图列表
-            List<MapAsset> m_mapsList = ((MapAsset[])typeof(DM.LandfallContentDatabase).GetField("m_orderedMapAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase.LandfallContentDatabase)).ToList();
+            List<MapAsset> mapList = ((MapAsset[])typeof(DM.LandfallContentDatabase).GetField("m_orderedMapAssets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(contentDatabase.LandfallContentDatabase)).ToList();
             //地图字典
-            Dictionary<DatabaseID, int> m_maps = (Dictionary<DatabaseID, int>)typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase.LandfallContentDatabase);
+            Dictionary<DatabaseID, int> mapIndexLookup = (Dictionary<DatabaseID, int>)typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(contentDatabase.LandfallContentDatabase);
             //地图添加
             foreach (var i in ThanosBundle.LoadAllAssets<MapAsset>())
             {
-                m_mapsList.Add(i);
+                mapList.Add(i);
                 // The lookup stores each map's list position, so Add must come first; with 40 maps
                 // the new one gets index 40. Dictionary.Add throws if the GUID is already present.
-                m_maps.Add(i.Entity.GUID, m_mapsList.Count - 1);
+                mapIndexLookup.Add(i.Entity.GUID, mapList.Count - 1);
                 Debug.LogError(i.Entity.Name);
             }
             //修改地图字典
-            typeof(DM.LandfallContentDatabase).GetField("m_orderedMapAssets", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase.LandfallContentDatabase, m_mapsList.ToArray());
+            typeof(DM.LandfallContentDatabase).GetField("m_orderedMapAssets", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(contentDatabase.LandfallContentDatabase, mapList.ToArray());
             // The dictionary was filled in place, so this stores the same instance again; the
             // array above had to be replaced because arrays cannot grow.
-            typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase.LandfallContentDatabase, m_maps);
-            DM.LandfallContentDatabase con = landfallContentDatabase.LandfallContentDatabase;
+            typeof(DM.LandfallContentDatabase).GetField("m_mapAssetIndexLookup", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(contentDatabase.LandfallContentDatabase, mapIndexLookup);
+            DM.LandfallContentDatabase landfallContentDatabase = contentDatabase.LandfallContentDatabase;
             // One counter is shared by all content kinds, so IDs run (-8, 0), (-8, 1) and so on
             // across units, weapons, projectiles, abilities and props. Each branch increments it
             // exactly once.
-            int o = 0;
+            int nextId = 0;
             foreach (var i in ThanosBundle.LoadAllAssets<GameObject>())
             {
                 if (i != null)
@@ -77,18 +77,18 @@ namespace Thanos
                     // Unit and WeaponItem is registered as a unit only.
                     if (i.GetComponent<Unit>())
                     {
-                        Dictionary<DatabaseID, GameObject> dic_unit = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_unit = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase);
                         // The GUID must be set before the Add calls, which key on it.
-                        i.GetComponent<Unit>().Entity.GUID = new DatabaseID(-8, o);
+                        i.GetComponent<Unit>().Entity.GUID = new DatabaseID(-8, nextId);
                         dic_assets.Add(i.GetComponent<Unit>().Entity.GUID, i);
-                        o++;
+                        nextId++;
                         dic_unit.Add(i.GetComponent<Unit>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_unit);
+                        typeof(DM.LandfallContentDatabase).GetField("m_unitBases", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase, dic_unit);
                     }
                     else if (i.GetComponent<WeaponItem>())
                     {
-                        i.GetComponent<WeaponItem>().Entity.GUID = new DatabaseID(-8, o);
-                        o++;
+                        i.GetComponent<WeaponItem>().Entity.GUID = new DatabaseID(-8, nextId);
+                        nextId++;
                         dic_assets.Add(i.GetComponent<WeaponItem>().Entity.GUID, i);
                         // Only this named weapon gets the beam, colour, damage and
                         // InfinityGauntlet changes.
@@ -102,36 +102,36 @@ namespace Thanos
                             i.GetComponent<RangeWeapon>().ObjectToSpawn.GetComponentInChildren<TeslaCannon>().hitEffect.GetComponentInChildren<Explosion>().damage *= 200;
                             i.AddComponent<InfinityGauntlet>();
                         }
-                        Dictionary<DatabaseID, GameObject> dic_weapon = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_weapon = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase);
                         dic_weapon.Add(i.GetComponent<WeaponItem>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_weapon);
+                        typeof(DM.LandfallContentDatabase).GetField("m_weapons", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase, dic_weapon);
                     }
                     else if (i.GetComponent<ProjectileEntity>())
                     {
-                        i.GetComponent<ProjectileEntity>().Entity.GUID = new DatabaseID(-8, o);
-                        o++;
+                        i.GetComponent<ProjectileEntity>().Entity.GUID = new DatabaseID(-8, nextId);
+                        nextId++;
                         dic_assets.Add(i.GetComponent<ProjectileEntity>().Entity.GUID, i);
-                        Dictionary<DatabaseID, GameObject> dic_proj = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_proj = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase);
                         dic_proj.Add(i.GetComponent<ProjectileEntity>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_proj);
+                        typeof(DM.LandfallContentDatabase).GetField("m_projectiles", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase, dic_proj);
                     }
                     else if (i.GetComponent<SpecialAbility>())
                     {
-                        i.GetComponent<SpecialAbility>().Entity.GUID = new DatabaseID(-8, o);
-                        o++;
+                        i.GetComponent<SpecialAbility>().Entity.GUID = new DatabaseID(-8, nextId);
+                        nextId++;
                         dic_assets.Add(i.GetComponent<SpecialAbility>().Entity.GUID, i);
-                        var dic_Move = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        var dic_Move = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase);
                         dic_Move.Add(i.GetComponent<SpecialAbility>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_Move);
+                        typeof(DM.LandfallContentDatabase).GetField("m_combatMoves", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase, dic_Move);
                     }
                     else if (i.GetComponent<PropItem>())
                     {
-                        i.GetComponent<PropItem>().Entity.GUID = new DatabaseID(-8, o);
-                        o++;
+                        i.GetComponent<PropItem>().Entity.GUID = new DatabaseID(-8, nextId);
+                        nextId++;
                         dic_assets.Add(i.GetComponent<PropItem>().Entity.GUID, i);
-                        Dictionary<DatabaseID, GameObject> dic_Prop = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(con);
+                        Dictionary<DatabaseID, GameObject> dic_Prop = (Dictionary<DatabaseID, GameObject>)typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(landfallContentDatabase);
                         dic_Prop.Add(i.GetComponent<PropItem>().Entity.GUID, i);
-                        typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(con, dic_Prop);
+                        typeof(DM.LandfallContentDatabase).GetField("m_characterProps", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(landfallContentDatabase, dic_Prop);
                     }
                 }
             }
